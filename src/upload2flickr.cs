@@ -836,8 +836,7 @@ namespace upload2flickr
 					}
 			
 					// Keeps the same kind of directory selected across files; if the new file has
-					// no directory of that type, _ActiveDirectory keeps pointing at the previous
-					// file's directory.
+					// no directory of that type, its first directory is selected.
 					if(_ActiveDirectory != null)
 					{
 						//set selected metadata tag setting to whatever it was with the last file
@@ -852,7 +851,7 @@ namespace upload2flickr
 							}
 						}
 					}
-					else
+					if(uiMetadataCombo.SelectedIndex < 0)
 					{
 						// Throws if the file has no directories, since index 0 then does not
 						// exist.
@@ -910,9 +909,7 @@ namespace upload2flickr
 
 			uiUploadProgress.Visible = true;
 			uiUploadProgress.Minimum = 0;
-			// Maximum is the count of chosen files while the worker steps once per grid row, so
-			// the bar may stop short when some files had no row.
-			uiUploadProgress.Maximum = _PhotoFileNames.Count;
+			uiUploadProgress.Maximum = uiPhotoGrid.RowsCount - 1;
 			uiUploadProgress.Value = 0;
 
 			Thread uploadThread = new Thread(new ThreadStart(this.uploadThread));
@@ -967,7 +964,7 @@ namespace upload2flickr
 					Thread.Sleep(100);
 				}
 			}
-			UpdateUploadMessage("Finished uploading! (" + (total - failCount) + " failed)");
+			UpdateUploadMessage("Finished uploading! (" + failCount + " failed)");
 			// Invoke rather than BeginInvoke, so the form is unfrozen before the thread ends;
 			// ToggleUIFreeze flips state and must run exactly once per upload to undo the freeze.
 			this.Invoke(new MethodInvoker(ToggleUIFreeze));
