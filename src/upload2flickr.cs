@@ -5,6 +5,7 @@ using System.Collections.Specialized;
 using System.Drawing;
 using System.IO;
 using System.IO.IsolatedStorage;
+using System.Security.Cryptography;
 using System.Text;
 using System.Text.RegularExpressions;
 using System.Threading;
@@ -596,6 +597,14 @@ namespace upload2flickr
 				{
 					Console.Error.WriteLine(me.Message);
 				}
+				catch(System.IO.IOException ioe)
+				{
+					Console.Error.WriteLine(ioe.Message);
+				}
+				catch(UnauthorizedAccessException uae)
+				{
+					Console.Error.WriteLine(uae.Message);
+				}
 				
 			}
 		}
@@ -636,8 +645,8 @@ namespace upload2flickr
 		}
 
 		/// <summary>
-		/// Called from Dispose, so settings are written on every close; the password is stored as
-		/// plain text in the XML.
+		/// Called from Dispose, so settings are written on every close; the password is stored
+		/// encrypted for the current user.
 		/// </summary>
 		private void SaveSettings()
 		{
@@ -650,7 +659,7 @@ namespace upload2flickr
 
 				xmlWriter.WriteStartElement(SETTINGS_ELEMENT_USER);
 				xmlWriter.WriteAttributeString(SETTINGS_ATTRIBUTE_NAME, uiUserNameText.Text);
-				xmlWriter.WriteAttributeString(SETTINGS_ATTRIBUTE_PASSWORD, uiPasswordText.Text);
+				xmlWriter.WriteAttributeString(SETTINGS_ATTRIBUTE_PASSWORD, Convert.ToBase64String(ProtectedData.Protect(Encoding.UTF8.GetBytes(uiPasswordText.Text), null, DataProtectionScope.CurrentUser)));
 				xmlWriter.WriteEndElement();
 
 				xmlWriter.WriteStartElement(SETTINGS_ELEMENT_VISIBILITY);
@@ -691,7 +700,15 @@ namespace upload2flickr
 				XmlDocument document = new XmlDocument();
 				// Stops the loader from fetching any external DTD or entity.
 				document.XmlResolver = null;
-				document.Load(isolatedStorageFileStream);
+				try
+				{
+					document.Load(isolatedStorageFileStream);
+				}
+				catch(XmlException xe)
+				{
+					//a corrupt profile restores nothing and is rewritten on close
+					Console.Error.WriteLine(xe.Message);
+				}
 				isolatedStorageFileStream.Close();
 
 
@@ -729,7 +746,20 @@ namespace upload2flickr
 				{
 					//restore user info
 					uiUserNameText.Text = userNodes[0].Attributes.GetNamedItem(SETTINGS_ATTRIBUTE_NAME).Value;
-					uiPasswordText.Text = userNodes[0].Attributes.GetNamedItem(SETTINGS_ATTRIBUTE_PASSWORD).Value;
+					string password = userNodes[0].Attributes.GetNamedItem(SETTINGS_ATTRIBUTE_PASSWORD).Value;
+					try
+					{
+						password = Encoding.UTF8.GetString(ProtectedData.Unprotect(Convert.FromBase64String(password), null, DataProtectionScope.CurrentUser));
+					}
+					catch(FormatException)
+					{
+						//a profile saved before the password was encrypted holds it as plain text
+					}
+					catch(CryptographicException)
+					{
+						//a profile saved before the password was encrypted holds it as plain text
+					}
+					uiPasswordText.Text = password;
 
 
 				}
@@ -788,7 +818,10 @@ namespace upload2flickr
 				// thumbnail is a separate image.
 				Bitmap jpgImage = new Bitmap (_ActiveFileName);
 				Image.GetThumbnailImageAbort callback = new Image.GetThumbnailImageAbort(ThumbnailCallback);
+				Image previousImage = uiPreviewPicture.Image;
 				uiPreviewPicture.Image = jpgImage.GetThumbnailImage(uiPreviewPicture.Width, uiPreviewPicture.Height, callback, IntPtr.Zero);
+				if(previousImage != null)
+					previousImage.Dispose();
 				jpgImage.Dispose();
 			}
 		}
@@ -880,9 +913,7 @@ namespace upload2flickr
 							try
 							{
 								
-								// GetDescription is called again here, so a failure skips the row
-								// even though descText already fell back to "Unknown".
-								uiMetadataGrid.Rows.Insert(uiMetadataGrid.RowsCount, new Cell(tag.GetTagName(), _NullCellEditor, _NullVisualModel), new Cell(tag.GetDescription(), _NullCellEditor, _NullVisualModel));
+								uiMetadataGrid.Rows.Insert(uiMetadataGrid.RowsCount, new Cell(tag.GetTagName(), _NullCellEditor, _NullVisualModel), new Cell(descText, _NullCellEditor, _NullVisualModel));
 							}
 							catch(com.drew.metadata.MetadataException me)
 							{
@@ -954,7 +985,15 @@ namespace upload2flickr
 					// space-separated by prepTags, so the join needs no extra separator.
 					string tagText = _Tags + prepTags(getTagValue(METADATA_IPTC_KEYWORDS, fileName));
 
-					string result = upload.UploadPicture(fileName, captionText, "", tagText, isPublic, isFriends, isFamily);
+					string result = null;
+					try
+					{
+						result = upload.UploadPicture(fileName, captionText, "", tagText, isPublic, isFriends, isFamily);
+					}
+					catch(System.IO.IOException ioe)
+					{
+						Console.Error.WriteLine(ioe.Message);
+					}
 					
 					// Any result other than "0" counts as a failure, including a null result.
 					if(!String.Equals(result, "0"))
@@ -1067,6 +1106,10 @@ namespace upload2flickr
 			{
 				// Called from the upload thread, so this message box is shown off the UI thread.
 				MessageBox.Show(jpe.Message, "Jpg Processing Exception", MessageBoxButtons.OK, MessageBoxIcon.Error);
+			}
+			catch(System.IO.IOException ioe)
+			{
+				Console.Error.WriteLine(ioe.Message);
 			}
 			return returnValue;
 		}

@@ -93,6 +93,11 @@ namespace Tests
 			Get<CheckBox>(first, "uiFamilyBox").Checked = true;
 			Get<CheckBox>(first, "uiFriendsBox").Checked = false;
 			first.Close();
+			Stream profile = (Stream) typeof(UploadForm).GetMethod("GetIsolatedStorage", Private).Invoke(first, new object[]{false});
+			using(StreamReader reader = new StreamReader(profile))
+			{
+				Assert.DoesNotContain("secret", reader.ReadToEnd());
+			}
 
 			UploadForm second = Open();
 			Assert.Equal("alice", Get<TextBox>(second, "uiUserNameText").Text);
@@ -107,7 +112,8 @@ namespace Tests
 		public void AddPhotosListsEachJpegOnceWithItsDate()
 		{
 			UploadForm form = Open();
-			foreach(string path in new string[]{Fixture("a.jpg"), Fixture("b.jpg"), Fixture("a.jpg"), NotAPhoto(), Fixture("c.jpg")})
+			// The last file was moved away after it was chosen.
+			foreach(string path in new string[]{Fixture("a.jpg"), Fixture("b.jpg"), Fixture("a.jpg"), NotAPhoto(), Fixture("c.jpg"), Path.Combine(Path.GetTempPath(), Guid.NewGuid() + ".jpg")})
 			{
 				Call(form, "addPhoto", path);
 			}
