@@ -176,7 +176,7 @@ namespace upload2flickr
 			this.uiStartUploadButton.Location = new System.Drawing.Point(208, 96);
 			this.uiStartUploadButton.Name = "uiStartUploadButton";
 			this.uiStartUploadButton.Size = new System.Drawing.Size(232, 32);
-			this.uiStartUploadButton.TabIndex = 0xa;
+			this.uiStartUploadButton.TabIndex = 10;
 			this.uiStartUploadButton.Text = "Start Upload";
 			this.uiStartUploadButton.Click += new System.EventHandler(this.uiStartUploadButton_Click);
 			// 
