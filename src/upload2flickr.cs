@@ -1050,9 +1050,8 @@ namespace upload2flickr
 		}
 		
 		/// <summary>
-		/// Turns "a, b c,,d" into "ab c d "? No: whitespace is removed first, so "a, b c,,d"
-		/// becomes "a bc d " with a trailing space; empty pieces between commas are dropped and an
-		/// empty input gives "".
+		/// Removes all whitespace first, so "a, b c,,d" becomes "a bc d " with a trailing space;
+		/// empty pieces between commas are dropped and an empty input gives "".
 		/// </summary>
 		private string prepTags(string rawTags)
 		{
