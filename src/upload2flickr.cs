@@ -844,11 +844,10 @@ namespace upload2flickr
 
 			if(_ActiveFileName != null && _ActiveFileName.Length > 0)
 			{
-				string filePath = _ActiveFileName;
 				com.drew.metadata.Metadata metadata = null;
 				try
 				{
-					FileInfo jpegFile = new FileInfo(filePath); 
+					FileInfo jpegFile = new FileInfo(_ActiveFileName); 
 					metadata = JpegMetadataReader.ReadMetadata (jpegFile);
 				}
 				catch(com.drew.imaging.jpg.JpegProcessingException)
